@@ -391,6 +391,7 @@ namespace Spazio3D
                 j = 0;
                 limite = random.Next(10000, 20000);
                 energy.vivo = true;
+                energy.texture = Content.Load<Texture2D>("battery1");
             }
             else
             {
