@@ -173,7 +173,14 @@ namespace Spazio3D.Tests
             using (var game = NewGame())
             {
                 var asteroid = Get<Oggetto>(game, "asteroid");
+                var laser = Get<Oggetto>(game, "laser");
+                asteroid.posizione.X = 1000;
+                Tap(game, Keys.Space);
+                StepWhile(game, () => laser.vivo);
                 asteroid.posizione.X = 520;
+                Step(game);
+                Assert.False(Get<bool>(game, "hit"));
+                Assert.Equal("asteroid2", asteroid.texture.Name);
                 Tap(game, Keys.Space);
                 StepWhile(game, () => !Get<bool>(game, "hit"));
                 Assert.Equal("button", Texture(game, "laser"));

@@ -437,7 +437,7 @@ namespace Spazio3D
 
             healt = healt - natta;
 
-            if(collisionespec(laser,asteroid))
+            if(laser.vivo && collisionespec(laser,asteroid))
             {
                 hit = true;
             }
