@@ -185,9 +185,11 @@ namespace Spazio3D.Tests
                 StepWhile(game, () => !Get<bool>(game, "hit"));
                 Assert.Equal("button", Texture(game, "laser"));
                 Assert.Equal("button", asteroid.texture.Name);
-                float lastY = 0;
-                StepWhile(game, () => { bool falling = asteroid.posizione.Y > lastY; lastY = asteroid.posizione.Y; return falling; });
+                float lastY = 0, grown = 0;
+                StepWhile(game, () => { bool falling = asteroid.posizione.Y > lastY; lastY = asteroid.posizione.Y; grown = Math.Max(grown, Get<float>(game, "i")); return falling; });
                 Assert.Equal(300, asteroid.posizione.Y);
+                Assert.True(grown > 0.2f);
+                Assert.True(Get<float>(game, "i") < 0.01f);
             }
         }
 

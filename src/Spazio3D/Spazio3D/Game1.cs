@@ -368,7 +368,7 @@ namespace Spazio3D
                 asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
                 aScale = (0.0011910f);
-                if (!(inSchermo(asteroid)))
+                if (inSchermo(asteroid))
                 {
                     i = 0;
                 }
@@ -429,7 +429,7 @@ namespace Spazio3D
                 asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
                 aScale = (0.0011910f);
-                if (!(inSchermo(asteroid)))
+                if (inSchermo(asteroid))
                 {
                     i = 0;
                 }
