@@ -154,7 +154,7 @@ namespace Spazio3D
             spriteBatch.Draw(mona.texture, mona.posizione, null, mona.colore, 0, mona.origine, j = j + bScale, SpriteEffects.None, 1);
         }
 
-        public bool inSchermo(Oggetto forma)
+        public bool fuoriSchermo(Oggetto forma)
         {
             bool ris = false;
             if (forma.posizione.X < 0)
@@ -319,7 +319,7 @@ namespace Spazio3D
                     laser.velocità = laser.velocità + 0.7f;
                 }
                 laser.posizione.Y -= (float)Math.Cos(laser.direzione) * laser.velocità;
-                laser.vivo = !inSchermo(laser);
+                laser.vivo = !fuoriSchermo(laser);
             }
 
             if (tastiera.IsKeyDown(Keys.A) || tastiera2.IsKeyDown(Keys.Left))
@@ -368,7 +368,7 @@ namespace Spazio3D
                 asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
                 aScale = (0.0011910f);
-                if (inSchermo(asteroid))
+                if (fuoriSchermo(asteroid))
                 {
                     i = 0;
                 }
@@ -381,7 +381,7 @@ namespace Spazio3D
                 asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.velocità = 14f;
                 aScale = 0.001000009f;
-                inSchermo(asteroid);
+                fuoriSchermo(asteroid);
             }
 
             intervallo += gameTime.ElapsedGameTime.Milliseconds;
@@ -399,7 +399,7 @@ namespace Spazio3D
                {
                  energy.posizione.X -= (int)Math.Sin((double)energy.direzione) * energy.velocità / 4f;
                  energy.posizione.Y += (int)Math.Cos((double)energy.direzione) * energy.velocità / 4f;
-                 energy.vivo = !inSchermo(energy);
+                 energy.vivo = !fuoriSchermo(energy);
                  bScale = (0.0011910f);
                 }
                 if ((energy.vivo == true)&&(inizio == false)&&(tastiera.IsKeyDown(Keys.LeftShift))&&(ener>0))
@@ -407,7 +407,7 @@ namespace Spazio3D
                     energy.velocità = 14f;
                     energy.posizione.X -= (int)Math.Sin((double)energy.direzione) * energy.velocità / 4f;
                     energy.posizione.Y += (int)Math.Cos((double)energy.direzione) * energy.velocità / 4f;
-                    energy.vivo = !inSchermo(energy);
+                    energy.vivo = !fuoriSchermo(energy);
                     bScale = 0.01000009f;
                 }
             }
@@ -429,7 +429,7 @@ namespace Spazio3D
                 asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
                 aScale = (0.0011910f);
-                if (inSchermo(asteroid))
+                if (fuoriSchermo(asteroid))
                 {
                     i = 0;
                 }
