@@ -186,10 +186,10 @@ namespace Spazio3D.Tests
                 Assert.Equal("button", Texture(game, "laser"));
                 Assert.Equal("button", asteroid.texture.Name);
                 float lastY = 0, grown = 0;
-                StepWhile(game, () => { bool falling = asteroid.posizione.Y > lastY; lastY = asteroid.posizione.Y; grown = Math.Max(grown, Get<float>(game, "i")); return falling; });
+                StepWhile(game, () => { bool falling = asteroid.posizione.Y > lastY; lastY = asteroid.posizione.Y; grown = Math.Max(grown, Get<float>(game, "scalaAsteroide")); return falling; });
                 Assert.Equal(300, asteroid.posizione.Y);
                 Assert.True(grown > 0.2f);
-                Assert.True(Get<float>(game, "i") < 0.01f);
+                Assert.True(Get<float>(game, "scalaAsteroide") < 0.01f);
             }
         }
 

@@ -29,8 +29,8 @@ namespace Spazio3D
         float rotation = 0f;
         float ener = 466;
         float healt = 466;
-        float i = 0f;
-        float j = 0f;
+        float scalaAsteroide = 0f;
+        float scalaBatteria = 0f;
         int intervallo = 0;
 
         int scelta=1;
@@ -136,22 +136,22 @@ namespace Spazio3D
             spriteBatch.Draw(shot.texture, shot.posizione, null, shot.colore, rotation, shot.origine, scale=scale*0.929f, SpriteEffects.None, 1);
         }
 
-        public void asteroidrawer(Oggetto mona)
+        public void asteroidrawer(Oggetto forma)
         {
 
-            Rectangle rect = new Rectangle((int)mona.posizione.X, (int)mona.posizione.Y, mona.texture.Width, mona.texture.Height);
+            Rectangle rect = new Rectangle((int)forma.posizione.X, (int)forma.posizione.Y, forma.texture.Width, forma.texture.Height);
 
 
-            spriteBatch.Draw(mona.texture, mona.posizione, null, mona.colore, 0, mona.origine, i = i + aScale, SpriteEffects.None, 1);
+            spriteBatch.Draw(forma.texture, forma.posizione, null, forma.colore, 0, forma.origine, scalaAsteroide = scalaAsteroide + aScale, SpriteEffects.None, 1);
         }
 
-        public void batterydrawer(Oggetto mona)
+        public void batterydrawer(Oggetto forma)
         {
 
-            Rectangle rect = new Rectangle((int)mona.posizione.X, (int)mona.posizione.Y, mona.texture.Width, mona.texture.Height);
+            Rectangle rect = new Rectangle((int)forma.posizione.X, (int)forma.posizione.Y, forma.texture.Width, forma.texture.Height);
 
 
-            spriteBatch.Draw(mona.texture, mona.posizione, null, mona.colore, 0, mona.origine, j = j + bScale, SpriteEffects.None, 1);
+            spriteBatch.Draw(forma.texture, forma.posizione, null, forma.colore, 0, forma.origine, scalaBatteria = scalaBatteria + bScale, SpriteEffects.None, 1);
         }
 
         public bool fuoriSchermo(Oggetto forma)
@@ -190,7 +190,7 @@ namespace Spazio3D
 
         public bool collisione(Oggetto forma1, Oggetto forma2)
         {
-            BoundingSphere sfera1 = new BoundingSphere(new Vector3(forma1.posizione.X, forma1.posizione.Y, 0), forma1.origine.Y*i);
+            BoundingSphere sfera1 = new BoundingSphere(new Vector3(forma1.posizione.X, forma1.posizione.Y, 0), forma1.origine.Y*scalaAsteroide);
             BoundingSphere sfera2 = new BoundingSphere(new Vector3(forma2.posizione.X, forma2.posizione.Y, 0), forma2.origine.Y);
             return sfera1.Intersects(sfera2);
         }
@@ -370,7 +370,7 @@ namespace Spazio3D
                 aScale = (0.0011910f);
                 if (fuoriSchermo(asteroid))
                 {
-                    i = 0;
+                    scalaAsteroide = 0;
                 }
             }
 
@@ -388,7 +388,7 @@ namespace Spazio3D
             if (intervallo > limite)
             {
                 intervallo = 0;
-                j = 0;
+                scalaBatteria = 0;
                 limite = random.Next(10000, 20000);
                 energy.vivo = true;
                 energy.texture = Content.Load<Texture2D>("battery1");
@@ -431,7 +431,7 @@ namespace Spazio3D
                 aScale = (0.0011910f);
                 if (fuoriSchermo(asteroid))
                 {
-                    i = 0;
+                    scalaAsteroide = 0;
                 }
             }
 
