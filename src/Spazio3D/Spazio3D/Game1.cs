@@ -45,7 +45,7 @@ namespace Spazio3D
         Random random = new Random();
 
         KeyboardState tastiera = new KeyboardState();
-        KeyboardState tastiera2 = new KeyboardState();
+        KeyboardState tastieraPrecedente = new KeyboardState();
 
         public Game1()
         {
@@ -243,11 +243,11 @@ namespace Spazio3D
                 exit.texture = Content.Load<Texture2D>("menu_exit_g");
             }
 
-            if (tastiera.IsKeyDown(Keys.Delete) && tastiera2.IsKeyUp(Keys.Delete))
+            if (tastiera.IsKeyDown(Keys.Delete) && tastieraPrecedente.IsKeyUp(Keys.Delete))
                 how.vivo = false;
-            if (tastiera.IsKeyDown(Keys.Back) && tastiera2.IsKeyUp(Keys.Back))
+            if (tastiera.IsKeyDown(Keys.Back) && tastieraPrecedente.IsKeyUp(Keys.Back))
                 how.vivo = false;
-            if (tastiera.IsKeyDown(Keys.Enter) && tastiera2.IsKeyUp(Keys.Enter) && (scelta == 2))
+            if (tastiera.IsKeyDown(Keys.Enter) && tastieraPrecedente.IsKeyUp(Keys.Enter) && (scelta == 2))
             {
                 how.vivo = true;
 
@@ -258,7 +258,7 @@ namespace Spazio3D
                 
             }
 
-            if ((tastiera.IsKeyDown(Keys.Enter) && tastiera2.IsKeyUp(Keys.Enter)) && (scelta == 1) && (inizio==true))
+            if ((tastiera.IsKeyDown(Keys.Enter) && tastieraPrecedente.IsKeyUp(Keys.Enter)) && (scelta == 1) && (inizio==true))
             {
                 newg.texture = Content.Load<Texture2D>("button");
                     how.texture = Content.Load<Texture2D>("button");
@@ -300,7 +300,7 @@ namespace Spazio3D
                     laser.origine = new Vector2(laser.texture.Width / 2, laser.texture.Height / 2);
             }
 
-            if ((tastiera.IsKeyDown(Keys.Space) && tastiera2.IsKeyUp(Keys.Space)) && (ener > 0))
+            if ((tastiera.IsKeyDown(Keys.Space) && tastieraPrecedente.IsKeyUp(Keys.Space)) && (ener > 0))
             {
                     if (!laser.vivo)
                     {
@@ -322,7 +322,7 @@ namespace Spazio3D
                 laser.vivo = !fuoriSchermo(laser);
             }
 
-            if (tastiera.IsKeyDown(Keys.A) || tastiera2.IsKeyDown(Keys.Left))
+            if (tastiera.IsKeyDown(Keys.A) || tastieraPrecedente.IsKeyDown(Keys.Left))
             {
                 if (ship.posizione.X > 295)
                 {
@@ -331,7 +331,7 @@ namespace Spazio3D
 
                 }
             }
-            if (tastiera.IsKeyDown(Keys.D) || tastiera2.IsKeyDown(Keys.Right))
+            if (tastiera.IsKeyDown(Keys.D) || tastieraPrecedente.IsKeyDown(Keys.Right))
             {
                 if (ship.posizione.X < graphics.PreferredBackBufferWidth - 295)
                 {
@@ -421,10 +421,10 @@ namespace Spazio3D
             }
 
            
-            float natta = 0;
+            float danno = 0;
             if (collisione(asteroid, ship))
             {
-                natta = 0.1f;
+                danno = 0.1f;
                 asteroid.texture = Content.Load<Texture2D>("button");
                 asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
@@ -435,7 +435,7 @@ namespace Spazio3D
                 }
             }
 
-            healt = healt - natta;
+            healt = healt - danno;
 
             if(laser.vivo && collisionespec(laser,asteroid))
             {
@@ -451,7 +451,7 @@ namespace Spazio3D
             //menu
             if (how.vivo == false)
             {
-            if (tastiera.IsKeyDown(Keys.Down) && tastiera2.IsKeyUp(Keys.Down))
+            if (tastiera.IsKeyDown(Keys.Down) && tastieraPrecedente.IsKeyUp(Keys.Down))
                    {
                        scelta++;
                        if (scelta > 3)
@@ -459,7 +459,7 @@ namespace Spazio3D
                            scelta = 1;
                        }
                    }
-                   if ((tastiera.IsKeyDown(Keys.Up) && tastiera2.IsKeyUp(Keys.Up)))
+                   if ((tastiera.IsKeyDown(Keys.Up) && tastieraPrecedente.IsKeyUp(Keys.Up)))
                    {
                        scelta = scelta - 1;
                        if (scelta < 1)
@@ -475,7 +475,7 @@ namespace Spazio3D
             if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape) || (tastiera.IsKeyDown(Keys.Enter) && scelta==3))
                 this.Exit();
 
-            tastiera2 = tastiera;
+            tastieraPrecedente = tastiera;
 
             base.Update(gameTime);
         }
