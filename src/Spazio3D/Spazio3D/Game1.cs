@@ -129,28 +129,16 @@ namespace Spazio3D
 
         public void laserdrawer(Oggetto shot)
         {
-
-            Rectangle rect = new Rectangle((int)shot.posizione.X, (int)shot.posizione.Y, shot.texture.Width, shot.texture.Height);
-
-
             spriteBatch.Draw(shot.texture, shot.posizione, null, shot.colore, rotation, shot.origine, scale=scale*0.929f, SpriteEffects.None, 1);
         }
 
         public void asteroidrawer(Oggetto forma)
         {
-
-            Rectangle rect = new Rectangle((int)forma.posizione.X, (int)forma.posizione.Y, forma.texture.Width, forma.texture.Height);
-
-
             spriteBatch.Draw(forma.texture, forma.posizione, null, forma.colore, 0, forma.origine, scalaAsteroide = scalaAsteroide + aScale, SpriteEffects.None, 1);
         }
 
         public void batterydrawer(Oggetto forma)
         {
-
-            Rectangle rect = new Rectangle((int)forma.posizione.X, (int)forma.posizione.Y, forma.texture.Width, forma.texture.Height);
-
-
             spriteBatch.Draw(forma.texture, forma.posizione, null, forma.colore, 0, forma.origine, scalaBatteria = scalaBatteria + bScale, SpriteEffects.None, 1);
         }
 
@@ -342,14 +330,14 @@ namespace Spazio3D
 
             if (laser.vivo && (rotemp < -0.05))
             {
-                laser.posizione.X -= (int)Math.Cos((double)laser.direzione) * laser.velocità / 4f;
-                laser.posizione.Y -= (int)Math.Sin((double)laser.direzione) * laser.velocità / 4f;
+                laser.posizione.X -= (int)Math.Cos(laser.direzione) * laser.velocità / 4f;
+                laser.posizione.Y -= (int)Math.Sin(laser.direzione) * laser.velocità / 4f;
             }
 
             if (laser.vivo && (rotemp > 0.05))
             {
-                laser.posizione.X += (int)Math.Cos((double)laser.direzione) * laser.velocità / 4f;
-                laser.posizione.Y += (int)Math.Sin((double)laser.direzione) * laser.velocità / 4f;
+                laser.posizione.X += (int)Math.Cos(laser.direzione) * laser.velocità / 4f;
+                laser.posizione.Y += (int)Math.Sin(laser.direzione) * laser.velocità / 4f;
             }
 
             if ((tastiera.IsKeyDown(Keys.LeftControl) && healt < 466)&&(ener>0))
@@ -365,8 +353,8 @@ namespace Spazio3D
             {
                 asteroid.texture = Content.Load<Texture2D>("asteroid2");
                 asteroid.origine = new Vector2(asteroid.texture.Width / 2, asteroid.texture.Height);
-                asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
-                asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
+                asteroid.posizione.X -= (int)Math.Sin(asteroid.direzione) * asteroid.velocità / 4f;
+                asteroid.posizione.Y += (int)Math.Cos(asteroid.direzione) * asteroid.velocità / 4f;
                 aScale = (0.0011910f);
                 if (fuoriSchermo(asteroid))
                 {
@@ -377,8 +365,8 @@ namespace Spazio3D
             if (inizio == false && tastiera.IsKeyDown(Keys.LeftShift)&&(ener>0))
             {
                 asteroid.texture = Content.Load<Texture2D>("asteroid2");
-                asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
-                asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
+                asteroid.posizione.X -= (int)Math.Sin(asteroid.direzione) * asteroid.velocità / 4f;
+                asteroid.posizione.Y += (int)Math.Cos(asteroid.direzione) * asteroid.velocità / 4f;
                 asteroid.velocità = 14f;
                 aScale = 0.001000009f;
                 fuoriSchermo(asteroid);
@@ -397,16 +385,16 @@ namespace Spazio3D
             {
                 if ((energy.vivo == true)&&(inizio==false))
                {
-                 energy.posizione.X -= (int)Math.Sin((double)energy.direzione) * energy.velocità / 4f;
-                 energy.posizione.Y += (int)Math.Cos((double)energy.direzione) * energy.velocità / 4f;
+                 energy.posizione.X -= (int)Math.Sin(energy.direzione) * energy.velocità / 4f;
+                 energy.posizione.Y += (int)Math.Cos(energy.direzione) * energy.velocità / 4f;
                  energy.vivo = !fuoriSchermo(energy);
                  bScale = (0.0011910f);
                 }
                 if ((energy.vivo == true)&&(inizio == false)&&(tastiera.IsKeyDown(Keys.LeftShift))&&(ener>0))
                 {
                     energy.velocità = 14f;
-                    energy.posizione.X -= (int)Math.Sin((double)energy.direzione) * energy.velocità / 4f;
-                    energy.posizione.Y += (int)Math.Cos((double)energy.direzione) * energy.velocità / 4f;
+                    energy.posizione.X -= (int)Math.Sin(energy.direzione) * energy.velocità / 4f;
+                    energy.posizione.Y += (int)Math.Cos(energy.direzione) * energy.velocità / 4f;
                     energy.vivo = !fuoriSchermo(energy);
                     bScale = 0.01000009f;
                 }
@@ -426,8 +414,8 @@ namespace Spazio3D
             {
                 danno = 0.1f;
                 asteroid.texture = Content.Load<Texture2D>("button");
-                asteroid.posizione.X -= (int)Math.Sin((double)asteroid.direzione) * asteroid.velocità / 4f;
-                asteroid.posizione.Y += (int)Math.Cos((double)asteroid.direzione) * asteroid.velocità / 4f;
+                asteroid.posizione.X -= (int)Math.Sin(asteroid.direzione) * asteroid.velocità / 4f;
+                asteroid.posizione.Y += (int)Math.Cos(asteroid.direzione) * asteroid.velocità / 4f;
                 aScale = (0.0011910f);
                 if (fuoriSchermo(asteroid))
                 {
